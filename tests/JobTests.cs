@@ -30,6 +30,15 @@ public class JobTests
         Engine.Frame(0.02f);
     }
 
+    // The Retry button shows after these real seconds, and not before.
+    static void RetryAfter(float seconds)
+    {
+        Wait(seconds - 0.1f);
+        Assert.False(gui.buttonRetry.activeSelf);
+        Wait(0.1f);
+        Assert.True(gui.buttonRetry.activeSelf);
+    }
+
     static void Begin()
     {
         Engine.LoadScene(0);
@@ -106,10 +115,7 @@ public class JobTests
         Assert.False(Ani(dummy).enabled || limbs.Any(t => Body(t).isKinematic) || BarShown());
         Wait(0.5f);
         Assert.Equal(("vCamFall", "73", true), (View(), gui.txtForce.text, gui.scores.activeSelf));
-        Wait(9.4f);
-        Assert.False(gui.buttonRetry.activeSelf);
-        Wait(0.1f);
-        Assert.True(gui.buttonRetry.activeSelf);
+        RetryAfter(9.5f);
     }
 
     [Fact]
@@ -144,10 +150,7 @@ public class JobTests
         Trip();
         dummy.Fail();
         Assert.Equal((("FAIL!!!", Dummy.STATE.FALL), false), (Said(), Body(limbs[0]).isKinematic));
-        Wait(3.9f);
-        Assert.False(gui.buttonRetry.activeSelf);
-        Wait(0.1f);
-        Assert.True(gui.buttonRetry.activeSelf);
+        RetryAfter(4);
     }
 
     [Fact]
