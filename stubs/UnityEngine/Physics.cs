@@ -86,7 +86,7 @@ public static class Physics
             BoxCollider c = r.GetComponent<BoxCollider>();
             r.velocity = r.velocity + Vector3.up * (-9.81f * dt);
             Vector3 move = r.velocity * dt;
-            float t = solid.Where(s => solid.Contains(c) && !s.GetComponent<Rigidbody>()).Select(s => Enter(from[i], move, s, c.size)).Append(2).Min();
+            float t = solid.Contains(c) ? solid.Where(s => !s.GetComponent<Rigidbody>()).Select(s => Enter(from[i], move, s, c.size)).Append(2).Min() : 2;
             if (t <= 1)
             {
                 move = move * Math.Max(0, t - 0.0001f / move.magnitude);
