@@ -116,7 +116,7 @@ public class Dummy : MonoBehaviour
     public void Impulse()
     {
         RaycastHit hit;
-        if (Physics.SphereCast(Camera.main.ScreenPointToRay(Input.mousePosition), 0.05f, out hit, impulseMask))
+        if (Physics.SphereCast(Camera.main.ScreenPointToRay(Input.mousePosition), 0.05f, out hit, float.PositiveInfinity, impulseMask))
         {
             // SetKinematic copies this object's tag to every limb with a Rigidbody, so a click on
             // any limb passes this check.

@@ -44,6 +44,8 @@ public class Collision
 public struct LayerMask
 {
     public int value;
+
+    public static implicit operator int(LayerMask mask) => mask.value;
 }
 
 public struct Ray
@@ -62,12 +64,12 @@ public static class Physics
     static HashSet<(BoxCollider, BoxCollider)> touching = new();
 
     // The nearest solid collider, on a layer in the mask, that the ray passes within radius of.
-    public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, LayerMask layerMask)
+    public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float maxDistance, int layerMask)
     {
         hit = (from c in Solid()
-               where (layerMask.value & 1 << c.gameObject.layer) != 0
+               where (layerMask & 1 << c.gameObject.layer) != 0
                let t = Enter(ray.origin, ray.direction, c, new Vector3(2, 2, 2) * radius)
-               where t < float.PositiveInfinity
+               where t < maxDistance
                orderby t
                select new RaycastHit { transform = c.transform, point = ray.origin + ray.direction * t }).FirstOrDefault();
         return hit.transform;
