@@ -23,9 +23,8 @@ public class Item : MonoBehaviour
 
             foreach (Transform t in transform)
             {
-                Component step = t;
-                step.GetComponent<Rigidbody>().isKinematic = false;
-                step.GetComponent<Rigidbody>().AddExplosionForce(50, transform.position, 10);
+                t.GetComponent<Rigidbody>().isKinematic = false;
+                t.GetComponent<Rigidbody>().AddExplosionForce(50, transform.position, 10);
             }
         }
     }
