@@ -2,15 +2,15 @@ using UnityEngine;
 
 public class Music : MonoBehaviour
 {
-    public static Music i;
+    public static Music instance;
 
     void Awake()
     {
         // Only one instance survives scene reloads; a copy in a reloaded scene destroys itself.
-        if (i != null) { Destroy(gameObject); }
+        if (instance != null) { Destroy(gameObject); }
         else
         {
-            i = this;
+            instance = this;
             DontDestroyOnLoad(gameObject);
         }
     }
